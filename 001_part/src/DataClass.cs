@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
+using SQLite;
 
 namespace 電磁的記録管理
 {
@@ -211,10 +214,141 @@ namespace 電磁的記録管理
 
     /// <summary>
     /// dataBaseクラス
+    /// 新規登録・訂正・削除で行う索引簿とファイルの操作。二重化側にも同じ呼び出しで使う。
+    /// 失敗は戻り値 (-1) で知らせる。side はメッセージの頭に付ける ("<二重化側> " など)。
     /// </summary>
     public class dataBaseClass
     {
-      
+        /// <summary>
+        /// 次の識別番号 (yy * 100000 + n) を求める。最後に発行した番号は idnoClass (pKey 1) に
+        /// 残るので、アーカイブで移した番号も再び使わない。年が変われば n は 1 から。
+        /// </summary>
+        public static int NextIdno(string dbFile)
+        {
+            int yy = DateTime.Now.Year % 100;
+            try
+            {
+                using (var db = new SQLiteConnection(dbFile))
+                {
+                    db.CreateTable<idnoClass>();
+                    idnoClass last = db.Find<idnoClass>(1);
+                    if (last != null && last.idno / 100000 == yy)
+                    {
+                        return last.idno + 1;
+                    }
+                    return yy * 100000 + 1;
+                }
+            }
+            catch (Exception e)
+            {
+                System.Windows.MessageBox.Show("識別番号の取得に失敗しました。\n" + e.Message, "索引簿",
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// ファイルを dst へ複写 (move が 1 なら移動) して読み取り専用にする。
+        /// rec があれば、そのファイルサイズ・最終更新日・ハッシュ値 (hashType 0 SHA-256, 1 SHA-512) を入れる。
+        /// </summary>
+        public static int StoreFile(string src, string dst, int move, int hashType, dataClass rec, string side = "")
+        {
+            try
+            {
+                if (move == 1)
+                {
+                    MyFileIO.ReadOnlyReset(src);
+                    File.Move(src, dst);
+                }
+                else
+                {
+                    File.Copy(src, dst);
+                }
+                MyFileIO.ReadOnlySet(dst);
+                if (rec != null)
+                {
+                    FileInfo info = new FileInfo(dst);
+                    rec.filesize = info.Length;
+                    rec.date2 = MyDateClass.DateToInt(info.LastWriteTime);
+                    using (FileStream fs = File.OpenRead(dst))
+                    {
+                        rec.hash = Convert.ToHexString(hashType == 1 ? SHA512.HashData(fs) : SHA256.HashData(fs));
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                System.Windows.MessageBox.Show(side + Path.GetFileName(src) + "\n電磁的記録の保管に失敗しました。\n" + e.Message, "電磁的記録",
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return -1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// 保管中のファイルを delFolder へ delName の名前で移し、読み取り専用にする
+        /// </summary>
+        public static int SendToDel(string src, string delFolder, string delName, string side = "")
+        {
+            string dst = Path.Combine(delFolder, delName);
+            try
+            {
+                MyFileIO.ReadOnlyReset(src);
+                File.Move(src, dst);
+                MyFileIO.ReadOnlySet(dst);
+            }
+            catch (Exception e)
+            {
+                System.Windows.MessageBox.Show(side + Path.GetFileName(src) + "\ndelへの移動に失敗しました。\n" + e.Message, "電磁的記録",
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return -1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// 索引簿の行を mode (0 新規登録, 1 訂正, 2 削除) に従って書き、履歴の行を加える。
+        /// 新規登録では発行した識別番号を idnoClass (pKey 1) に残す。
+        /// </summary>
+        public static int WriteRecord(string dbFile, int mode, dataClass rec, List<logClass> logs, string side = "")
+        {
+            try
+            {
+                using (var db = new SQLiteConnection(dbFile))
+                {
+                    db.CreateTable<dataClass>();
+                    db.CreateTable<logClass>();
+                    db.CreateTable<idnoClass>();
+                    db.RunInTransaction(() =>
+                    {
+                        if (mode == 0)
+                        {
+                            db.Insert(rec);
+                            idnoClass last = new idnoClass();
+                            last.pKey = 1;
+                            last.idno = rec.idno;
+                            db.InsertOrReplace(last);
+                        }
+                        else if (mode == 1)
+                        {
+                            db.Update(rec);
+                        }
+                        else
+                        {
+                            db.Delete(rec);
+                        }
+                        db.InsertAll(logs);
+                    });
+                }
+            }
+            catch (Exception e)
+            {
+                System.Windows.MessageBox.Show(side + "索引簿の更新に失敗しました。\n" + e.Message, "索引簿",
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return -1;
+            }
+            return 0;
+        }
     }
     /// <summary>
     /// データベースに登録するクラス

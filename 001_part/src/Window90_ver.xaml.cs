@@ -64,7 +64,7 @@ namespace 電磁的記録管理
         {
             // Marking the event handled stops the Hyperlink from also trying to navigate inside
             // the window.
-            Process.Start(e.Uri.AbsoluteUri);
+            Process.Start(new ProcessStartInfo { FileName = e.Uri.AbsoluteUri, UseShellExecute = true });
             e.Handled = true;
         }
 
@@ -78,7 +78,7 @@ namespace 電磁的記録管理
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(new System.Diagnostics.ProcessStartInfo("http://maker.example/Products/sub5.html"));
+            Process.Start(new System.Diagnostics.ProcessStartInfo("http://maker.example/Products/sub5.html") { UseShellExecute = true });
         }
     }
 
