@@ -448,8 +448,8 @@ namespace 電磁的記録管理
                             item2 + "\t" +
                             item3 + "\t" +
                             price.ToString() + "\t" +
-                            comments + "\t" +
                             date1_s + "\t" +
+                            comments + "\t" +
                             filename + "\t" +
                             filesize.ToString() + "\t" +
                             date2_s + "\t" +

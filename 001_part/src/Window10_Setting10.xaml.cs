@@ -60,6 +60,7 @@ namespace 電磁的記録管理
             App.s二重化dir = this.comboBox.Text; ;
             App.folder2 = fo2;
             App.sysFolder2 = sysFolder2;
+            App.delFolder2 = fo2 + "\\del";
             App.DatabaseFullName2 = DatabaseFullName2;
             App.f二重化 = 1;
             MessageBox.Show("二重化を開始します。", "二重化", MessageBoxButton.OK, MessageBoxImage.Information);
