@@ -35,6 +35,11 @@ namespace 電磁的記録管理.Tests
 
         public void Dispose()
         {
+            // 保管したファイルは読み取り専用 (Windows ではそのままでは消せない)
+            foreach (string file in Directory.GetFiles(Root, "*", SearchOption.AllDirectories))
+            {
+                File.SetAttributes(file, FileAttributes.Normal);
+            }
             Directory.Delete(Root, true);
         }
     }
