@@ -31,7 +31,7 @@ namespace 電磁的記録管理.Tests
         }
 
         // 新規登録: 次の番号、保管 (複写)、行と履歴
-        static dataClass Register(TempStore store, string src, int move = 0, int hashType = 0)
+        static dataClass Register(string src, int move = 0, int hashType = 0)
         {
             var rec = new dataClass();
             rec.idno = dataBaseClass.NextIdno(App.DatabaseFullName);
@@ -64,7 +64,7 @@ namespace 電磁的記録管理.Tests
             using (var store = new TempStore())
             {
                 string src = Source(store, "請求書.pdf", "請求書 12月分");
-                dataClass rec = Register(store, src);
+                dataClass rec = Register(src);
 
                 Assert.Equal(yy * 100000 + 1, rec.idno);
                 string stored = Path.Combine(App.folder, string.Format("{0}-0001_請求書.pdf", yy));
@@ -86,8 +86,8 @@ namespace 電磁的記録管理.Tests
         {
             using (var store = new TempStore())
             {
-                Register(store, Source(store, "a.pdf", "a"));
-                dataClass second = Register(store, Source(store, "b.pdf", "b"));
+                Register(Source(store, "a.pdf", "a"));
+                dataClass second = Register(Source(store, "b.pdf", "b"));
                 Assert.Equal(yy * 100000 + 2, second.idno);
 
                 // アーカイブが行を移した後も番号は戻らない
@@ -113,7 +113,7 @@ namespace 電磁的記録管理.Tests
             {
                 string src = Source(store, "領収書.pdf", "領収書");
                 byte[] bytes = File.ReadAllBytes(src);
-                dataClass rec = Register(store, src, 1, 1);
+                dataClass rec = Register(src, 1, 1);
 
                 Assert.False(File.Exists(src));
                 Assert.True(File.Exists(Path.Combine(App.folder, rec.filename)));
@@ -126,7 +126,7 @@ namespace 電磁的記録管理.Tests
         {
             using (var store = new TempStore())
             {
-                dataClass rec = Register(store, Source(store, "旧.pdf", "旧"));
+                dataClass rec = Register(Source(store, "旧.pdf", "旧"));
                 string oldName = rec.filename;
                 string oldHash = rec.hash;
 
@@ -154,7 +154,7 @@ namespace 電磁的記録管理.Tests
         {
             using (var store = new TempStore())
             {
-                dataClass rec = Register(store, Source(store, "注文書.pdf", "注文書"));
+                dataClass rec = Register(Source(store, "注文書.pdf", "注文書"));
                 string delName = "20251201120000_" + rec.filename;
 
                 Assert.Equal(0, dataBaseClass.SendToDel(Path.Combine(App.folder, rec.filename), App.delFolder, delName));
