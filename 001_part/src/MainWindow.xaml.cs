@@ -545,7 +545,7 @@ namespace 電磁的記録管理
                 App.sysFolder = sysFolderBK;
                 App.delFolder = delFolderBK;
                 App.DatabaseFullName = DatabaseFullNameBK;
-                App.n分類1_Max = SettingFile.ReadInt("view", "分類1_最大件数", "20");
+                App.n分類1_Max = SettingFile.ReadInt("view", "分類1_最大件数", "50");
                 comboBoxList = new ComboBoxListClass();
                 int n分類1_要素数 = SettingFile.ReadInt("分類1", "要素数", "4");
                 comboBoxList.n分類1_要素数 = n分類1_要素数;
@@ -577,7 +577,7 @@ namespace 電磁的記録管理
                     App.delFolder = App.folder + "\\del";
                     ProfileClass p1 = new ProfileClass();
                     p1.Load(App.sysFolder);
-                    App.n分類1_Max = p1.ReadInt("view", "分類1_最大件数", "20");
+                    App.n分類1_Max = p1.ReadInt("view", "分類1_最大件数", "50");
                     comboBoxList = new ComboBoxListClass();
                     int n分類1_要素数 = p1.ReadInt("分類1", "要素数", "4");
                     comboBoxList.n分類1_要素数 = n分類1_要素数;
