@@ -44,7 +44,7 @@ namespace 電磁的記録管理
 			{
 				document.Load(fileFullName);
 			}
-			catch (FileNotFoundException)
+			catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException)
 			{
 				// 新規作成（つくりながら、ドキュメントを作成していく）
 				document.CreateComment("--");
@@ -210,7 +210,7 @@ namespace 電磁的記録管理
 			string data1;
 			try
 			{
-				data1 = day.ToString("yyyy/MM/dd");
+				data1 = day.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
 			}
 			catch
 			{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -54,6 +55,27 @@ namespace 電磁的記録管理.Tests
                 Assert.Equal(4, p.ReadInt("view", "なし", "4"));
                 Assert.Equal(0, p.ReadInt("view", "idlength", "4"));
                 Assert.Equal(DateTime.Today, p.ReadDate("view", "日付"));
+            }
+        }
+
+        [Fact]
+        public void DateReadsBackUnderACultureWithAnotherSeparator()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            using (var store = new TempStore())
+            {
+                try
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    var p = new ProfileClass();
+                    p.Load(App.sysFolder);
+                    p.WriteDate("view", "日付", new DateTime(2025, 12, 1));
+                    Assert.Equal(new DateTime(2025, 12, 1), p.ReadDate("view", "日付"));
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
             }
         }
     }
