@@ -632,8 +632,8 @@ namespace 電磁的記録管理
             try
             {
 
-                System.IO.StreamWriter sw = new System.IO.StreamWriter(saveName, false, Encoding.GetEncoding("utf-8"));
-                sw.WriteLine("識別番号／分類1／分類2／項目/金額／取引日／摘要／電磁的記録名／ファイルサイズ／最終更新日／ハッシュ値／予備／登録日");
+                using System.IO.StreamWriter sw = new System.IO.StreamWriter(saveName, false, Encoding.GetEncoding("utf-8"));
+                sw.WriteLine("識別番号\t分類1\t分類2\t項目\t金額\t取引日\t摘要\t電磁的記録名\tファイルサイズ\t最終更新日\tハッシュ値\t予備\t登録日");
                 for (int i = 0; i < csvList.Count; i++)
                 {
                     string Line = csvList[i].ToTSV();

@@ -58,7 +58,7 @@ namespace 電磁的記録管理.Tests
 
                 string[] lines = File.ReadAllLines(Path.Combine(App.sysFolder, App.TSVFileName));
                 Assert.Equal(3, lines.Length);
-                List<string> header = new List<string>(lines[0].Split('／', '/'));
+                List<string> header = new List<string>(lines[0].Split('\t'));
                 string[] fields = lines[1].Split('\t');
                 Assert.Equal(header.Count, fields.Length);
                 Assert.Equal("2500001", fields[header.IndexOf("識別番号")]);
