@@ -140,7 +140,7 @@ namespace 電磁的記録管理
             opts.hwnd = IntPtr.Zero;
             opts.wFunc = FOFunc.FO_MOVE;
             opts.pFrom = pFrom + "\0";
-            opts.pTo = pTo;
+            opts.pTo = pTo + "\0";
             opts.fFlags =  0;
             opts.fAnyOperationsAborted = false;
             opts.hNameMappings = IntPtr.Zero;
@@ -163,7 +163,7 @@ namespace 電磁的記録管理
             opts.hwnd = IntPtr.Zero;
             opts.wFunc = FOFunc.FO_MOVE;
             opts.pFrom = fns + "\0";
-            opts.pTo = pTo;
+            opts.pTo = pTo + "\0";
             opts.fFlags =  0;
             opts.fAnyOperationsAborted = false;
             opts.hNameMappings = IntPtr.Zero;
@@ -173,21 +173,25 @@ namespace 電磁的記録管理
         //複写　1
         public static int Copy(string pFrom, string pTo)
         {
+            bool readOnly = File.Exists(pFrom) && (File.GetAttributes(pFrom) & FileAttributes.ReadOnly) != 0;
             ReadOnlyReset(pFrom);
             var opts = new SHFILEOPSTRUCT();
             opts.hwnd = IntPtr.Zero;
             opts.wFunc = FOFunc.FO_COPY;
             opts.pFrom = pFrom + "\0";
-            opts.pTo = pTo;
+            opts.pTo = pTo + "\0";
             opts.fFlags = 0;
             opts.fAnyOperationsAborted = false;
             opts.hNameMappings = IntPtr.Zero;
             opts.lpszProgressTitle = "複写";
-            return SHFileOperation(ref opts);
+            int result = SHFileOperation(ref opts);
+            if (readOnly) ReadOnlySet(pFrom);   // 複写元の読み取り専用を戻す
+            return result;
         }
         //複写　2
         public static int Copy(List<string> pFrom, string pTo)
         {
+            List<string> readOnlyList = pFrom.FindAll(fn => File.Exists(fn) && (File.GetAttributes(fn) & FileAttributes.ReadOnly) != 0);
             ReadOnlyReset(pFrom);
             string fns = "";
             for (int i = 0; i < pFrom.Count; i++)
@@ -201,12 +205,14 @@ namespace 電磁的記録管理
             opts.hwnd = IntPtr.Zero;
             opts.wFunc = FOFunc.FO_COPY;  //コピー
             opts.pFrom = fns + "\0";
-            opts.pTo = pTo;
+            opts.pTo = pTo + "\0";
             opts.fFlags = 0; ;
             opts.fAnyOperationsAborted = false;
             opts.hNameMappings = IntPtr.Zero;
             opts.lpszProgressTitle = "複写";
-            return SHFileOperation(ref opts);
+            int result = SHFileOperation(ref opts);
+            ReadOnlySet(readOnlyList);   // 複写元の読み取り専用を戻す
+            return result;
         }
 
         public static int FolderCopy(string pFrom, string pTo)
@@ -215,7 +221,7 @@ namespace 電磁的記録管理
             opts.hwnd = IntPtr.Zero;
             opts.wFunc = FOFunc.FO_COPY;  //コピー
             opts.pFrom = pFrom + "\0";
-            opts.pTo = pTo;
+            opts.pTo = pTo + "\0";
             opts.fFlags = 0;
             opts.fAnyOperationsAborted = false;
             opts.hNameMappings = IntPtr.Zero;
