@@ -261,6 +261,7 @@ namespace 電磁的記録管理
             //------------------------------------------------------------
             Window20_Backup.FolderListSave(savefolder, filefullname, _comboBoxList);
             comboBox.ItemsSource = _comboBoxList;
+            comboBox.Items.Refresh();
         }
 
         private static  string filename = "検索結果複写先フォルダ.txt";

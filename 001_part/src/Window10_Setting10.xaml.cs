@@ -121,7 +121,8 @@ namespace 電磁的記録管理
                 System.Diagnostics.Process.Start("EXPLORER.EXE", "\"" + s2 + "\"");
                 return;
             }
-            Window20_Backup.FolderBackup(dir);
+            if (Window20_Backup.FolderBackup(dir) != 0)
+                return;
             MessageBox.Show("バックアップが完了しました。\n 二重化を開始してくだい。", "二重化", MessageBoxButton.OK, MessageBoxImage.Information);
         }
     }

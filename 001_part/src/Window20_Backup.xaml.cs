@@ -156,6 +156,10 @@ namespace 電磁的記録管理
                     return;
                 }
             }
+            catch (ArgumentException) when (path.StartsWith(@"\\"))
+            {
+                // ネットワークフォルダは空容量を確認しない
+            }
             catch (Exception ee)
             {
                 System.Windows.MessageBox.Show("ドライブエラー \n" + ee.Message);
@@ -175,7 +179,8 @@ namespace 電磁的記録管理
                 return;
             }
 
-            FolderBackup(folder);
+            if (FolderBackup(folder) != 0)
+                return;
 
             // sys直下にTSVファイルの作成を行う。
             try
@@ -218,6 +223,7 @@ namespace 電磁的記録管理
             FolderListSave(path, filefullname, _comboBoxList);
 
             comboBox.ItemsSource = _comboBoxList;
+            comboBox.Items.Refresh();
         }
 
         public static int CopyApp(string dst)
@@ -400,14 +406,14 @@ namespace 電磁的記録管理
             // データフォルダにあるファイル
             int ret = MyFileIO.FolderCopy(App.folder + @"\*.*", toFolder);
 
+            MyFileIO.ReadOnlySet(list1);
+            MyFileIO.ReadOnlySet(list2);
+
             if (ret != 0)
             {
                 MessageBox.Show("バックアップに失敗しました\n" + MyFileIO.getError(ret), "バックアップ", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return -1;
             }
-
-            MyFileIO.ReadOnlySet(list1);
-            MyFileIO.ReadOnlySet(list2);
 
             list1 = new List<string>(System.IO.Directory.GetFiles(toFolder, "*", SearchOption.TopDirectoryOnly));
             MyFileIO.ReadOnlySet(list1);
