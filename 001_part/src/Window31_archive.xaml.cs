@@ -102,6 +102,7 @@ namespace 電磁的記録管理
             DatabaseFullName10 = Path.Combine(dir, "sys\\" + App.DatabaseName);
             if(Window30.GetDBType(DatabaseFullName10) != 30)
             {
+                DatabaseFullName10 = "";
                 MessageBox.Show("アーカイブ保存フォルダではありません\n正しいフォルダを選択してください。",
                     "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
@@ -109,6 +110,7 @@ namespace 電磁的記録管理
             
             try
             {
+                userList2 = new List<dataClass>();
                 using (SQLiteConnection db = new SQLiteConnection(DatabaseFullName10, true))
                 {
                     String sql = "";
@@ -122,6 +124,7 @@ namespace 電磁的記録管理
             }
             catch (Exception ex)
             {
+                DatabaseFullName10 = "";
                 MessageBox.Show("索引簿2の抽出に失敗しました。" + ex.Message, "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
@@ -177,7 +180,12 @@ namespace 電磁的記録管理
                 userList1.RemoveAt(i);
             }
 
-            sub1(rec);
+            if (!sub1(rec))
+            {
+                userList2.Remove(rec);
+                userList1.Insert(i, rec);
+                return;
+            }
 
             //ファイル移動
             string s = Path.Combine(App.folder, rec.filename);
@@ -192,7 +200,7 @@ namespace 電磁的記録管理
             MyFileIO.ReadOnlySet(t);
 
             // 二重化
-            if (App.f二重化 != 0)
+            if (App.f二重化 != 0 && err == 0)
             {
                 err = MyFileIO.Delete(Path.Combine(App.folder2, rec.filename));
                 if (err != 0)
@@ -209,7 +217,7 @@ namespace 電磁的記録管理
             listView2.Items.Refresh();
         }
 
-        private void sub1(dataClass rec1)
+        private bool sub1(dataClass rec1)
         {
             try
             {
@@ -265,7 +273,7 @@ namespace 電磁的記録管理
                             {
                                 MessageBox.Show("電磁的記録delの複写に失敗しました。\n" + MyFileIO.getError(err),
                                     "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
-                                return;
+                                continue;
                             }
                             MyFileIO.ReadOnlySet(dst);
                         }
@@ -316,7 +324,7 @@ namespace 電磁的記録管理
                                 {
                                     MessageBox.Show("<二重化側> 電磁的記録delの複写に失敗しました。\n" + MyFileIO.getError(err),
                                         "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
-                                    return;
+                                    return true;
                                 }
                             }
                         }
@@ -326,8 +334,9 @@ namespace 電磁的記録管理
             catch (Exception ex)
             {
                 MessageBox.Show("索引簿の操作に失敗しました。" + ex.Message, "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                return false;
             }
+            return true;
         }
         private void Button3_Click(object sender, RoutedEventArgs e)
         {
@@ -369,7 +378,12 @@ namespace 電磁的記録管理
                 userList1.Add(rec);
                 userList2.RemoveAt(i);
             }
-            sub2(rec);
+            if (!sub2(rec))
+            {
+                userList1.Remove(rec);
+                userList2.Insert(i, rec);
+                return;
+            }
 
             //ファイル移動
             string s = Path.Combine(DstFolder, rec.filename);
@@ -404,7 +418,7 @@ namespace 電磁的記録管理
             listView1.ItemsSource = userList1;
             listView1.Items.Refresh();
         }
-        private void sub2(dataClass rec2)
+        private bool sub2(dataClass rec2)
         {
             try
             {
@@ -469,7 +483,7 @@ namespace 電磁的記録管理
                             {
                                 MessageBox.Show("電磁的記録delの複写に失敗しました。\n" + MyFileIO.getError(err),
                                     "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
-                                return;
+                                continue;
                             }
                             MyFileIO.ReadOnlySet(dst);
                         }
@@ -509,7 +523,7 @@ namespace 電磁的記録管理
                                 {
                                     MessageBox.Show("電磁的記録delの複写に失敗しました。\n" + MyFileIO.getError(err),
                                         "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
-                                    return;
+                                    return true;
                                 }
                                 MyFileIO.ReadOnlySet(src);
                                 MyFileIO.ReadOnlySet(dst);
@@ -521,8 +535,9 @@ namespace 電磁的記録管理
             catch (Exception ex)
             {
                 MessageBox.Show("索引簿の操作に失敗しました。" + ex.Message, "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                return false;
             }
+            return true;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
