@@ -53,6 +53,7 @@ namespace 電磁的記録管理
                     if (MessageBox.Show("ドキュメントに　[" + App.folderName + "]　フォルダを作成します。", "フォルダ作成", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
                     {
                         Application.Current.Shutdown();
+                        return;
                     }
                     try
                     {
@@ -111,6 +112,7 @@ namespace 電磁的記録管理
                 {
                     MessageBox.Show("管理フォルダが見つかりません", "", MessageBoxButton.OK, MessageBoxImage.Error);
                     Application.Current.Shutdown();
+                    return;
                 }
                 this.Title = this.Title + " (ポータブル) ";
                 button1.Visibility = Visibility.Hidden;
@@ -228,6 +230,11 @@ namespace 電磁的記録管理
                 return;
             }
             if (App.f閲覧中 != 0)
+            {
+                return;
+            }
+            // フォルダ作成を取り消して終了するときは保存しない
+            if (!Directory.Exists(App.sysFolder))
             {
                 return;
             }

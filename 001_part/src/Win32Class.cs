@@ -67,7 +67,6 @@ namespace 電磁的記録管理
             if(temp.normalPosition.Top<0)
             {
                 temp.normalPosition.Top = 0;
-                return;
             }
 
             temp.showCmd = (temp.showCmd == SW_SHOWMINIMIZED ? SW_SHOWNORMAL : temp.showCmd);
