@@ -14,7 +14,7 @@ namespace Loader
     public partial class MainWindow : Window
     {
         private string appPath, extractPath;
-        private string currentDirectry;
+        private string currentDirectory;
         private int DebugMode = 0;
         private string Product;
 
@@ -39,7 +39,7 @@ namespace Loader
 
         private void Process()
         {
-            currentDirectry = Directory.GetCurrentDirectory();
+            currentDirectory = Directory.GetCurrentDirectory();
             try
             {
                 appPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
@@ -64,7 +64,7 @@ namespace Loader
             int infoStart = 0xce00;
             listBox1.Items.Add("アプリ自身のサイズ >> " + infoStart.ToString("X4"));
 
-            Infoblock infobkck = new Infoblock();
+            Infoblock infoblock = new Infoblock();
 
             string execFullpath = "";
             FileStream fi = null;
@@ -102,34 +102,34 @@ namespace Loader
                     listBox1.Items.Add("情報ファイル処理 >> ファイルバイト数 " + infoBytes.ToString("X4"));
                 }
 
-                byte[] b500 = new byte[infoBytes];
-                n2 = fi.Read(b500, 0, infoBytes);
+                byte[] bInfo = new byte[infoBytes];
+                n2 = fi.Read(bInfo, 0, infoBytes);
                 if (n2 != infoBytes)
                 {
                     listBox1.Items.Add("情報ファイル処理エラー >> ファイルが短い" + n2.ToString("X4"));
                     return;
                 }
 
-                int nc = infobkck.ToStringArray(b500);
-                if (infobkck.infoString == null)
+                int nc = infoblock.ToStringArray(bInfo);
+                if (infoblock.infoString == null)
                 {
                     listBox1.Items.Add("情報ファイル処理エラー >> 文字列変換で失敗");
                     return;
                 }
 
-                Product = infobkck.GetProductName();
+                Product = infoblock.GetProductName();
                 listBox1.Items.Add("製品名>> " + Product);
 
-                for (int i = 0; i < infobkck.infoString.Length; i++)
+                for (int i = 0; i < infoblock.infoString.Length; i++)
                 {
-                    if (infobkck.infoString[i] != "")
+                    if (infoblock.infoString[i] != "")
                     {
-                        listBox1.Items.Add("情報ファイル処理 >> (" + i.ToString() + ") " + infobkck.infoString[i]);
+                        listBox1.Items.Add("情報ファイル処理 >> (" + i.ToString() + ") " + infoblock.infoString[i]);
                     }
                 }
                 if (nc == 0)
                 {
-                    listBox1.Items.Add("情報ファイル処理エラー >> 文字列変換で失敗 48個以外:" +infobkck.infoString.Length.ToString());
+                    listBox1.Items.Add("情報ファイル処理エラー >> 文字列変換で失敗 48個以外:" +infoblock.infoString.Length.ToString());
                     return;
                 }
             }
@@ -148,7 +148,7 @@ namespace Loader
 
                 int WinMaj = 0;
                 int WinMin = 0;
-                int version = infobkck.GetVersion();
+                int version = infoblock.GetVersion();
                 if (version > 0)
                 {
 
@@ -191,7 +191,7 @@ namespace Loader
                 }
 
 
-                int platformCode = infobkck.GetPlatform();
+                int platformCode = infoblock.GetPlatform();
                 string platform = "0: 32Bit";
                 if (platformCode == 1)
                 {
@@ -218,17 +218,17 @@ namespace Loader
 
                 if (platformCode == 2 && Environment.Is64BitOperatingSystem)
                 {
-                    int fileCount2 = infobkck.GetFileCount();
+                    int fileCount2 = infoblock.GetFileCount();
                     if (fileCount2 > 0)
                     {
                         for (int i = 0; i < fileCount2; i++)
                         {
-                            int size1 = infobkck.GetFileSize(i);
+                            int size1 = infoblock.GetFileSize(i);
                             fi.Seek(size1, SeekOrigin.Current);
                         }
                     }
 
-                    fileCount2 = infobkck.GetFileCount2();
+                    fileCount2 = infoblock.GetFileCount2();
                     if (fileCount2 == 0)
                     {
                         listBox1.Items.Add("分離2エラー >> ファイル件数が0です");
@@ -240,8 +240,8 @@ namespace Loader
                     listBox1.Items.Add("分離2 >> ファイル数 = " + fileCount2.ToString());
                     for (int i = 0; i < fileCount2; i++)
                     {
-                        string fName = infobkck.GetFileName2(i);
-                        int fsize = infobkck.GetFileSize2(i);
+                        string fName = infoblock.GetFileName2(i);
+                        int fsize = infoblock.GetFileSize2(i);
                         listBox1.Items.Add("分離2 >> (" + (i + 1).ToString() + ")  " + fName + "   <" + fsize.ToString() + ">");
                         byte[] data1 = new byte[fsize];
                         int n1 = fi.Read(data1, 0, fsize);
@@ -255,17 +255,17 @@ namespace Loader
                     }
 
                     fi.Close();
-                    int runnumber2 = infobkck.GetRunIndex2();
+                    int runnumber2 = infoblock.GetRunIndex2();
                     if ((runnumber2 >= 0) && (runnumber2 < fileCount2))
                     {
-                        execFullpath = infobkck.GetFileName2(runnumber2);
+                        execFullpath = infoblock.GetFileName2(runnumber2);
                         listBox1.Items.Add("実行ファイル名2 >> " + execFullpath);
                     }
 
                 }
                 else
                 {
-                    int fileCount = infobkck.GetFileCount();
+                    int fileCount = infoblock.GetFileCount();
                     if (fileCount == 0)
                     {
                         listBox1.Items.Add("分離エラー >> ファイル件数が0です");
@@ -276,8 +276,8 @@ namespace Loader
                     listBox1.Items.Add("分離 >> ファイル数 = " + fileCount.ToString());
                     for (int i = 0; i < fileCount; i++)
                     {
-                        string fName = infobkck.GetFileName(i);
-                        int fsize = infobkck.GetFileSize(i);
+                        string fName = infoblock.GetFileName(i);
+                        int fsize = infoblock.GetFileSize(i);
                         listBox1.Items.Add("分離 >> (" + (i + 1).ToString() + ")  " + fName + "   <" + fsize.ToString() + ">");
                         byte[] data1 = new byte[fsize];
                         int n1 = fi.Read(data1, 0, fsize);
@@ -291,10 +291,10 @@ namespace Loader
                     }
 
                     fi.Close();
-                    int runnumber = infobkck.GetRunIndex();
+                    int runnumber = infoblock.GetRunIndex();
                     if ((runnumber >= 0) && (runnumber < fileCount))
                     {
-                        execFullpath = infobkck.GetFileName(runnumber);
+                        execFullpath = infoblock.GetFileName(runnumber);
                         listBox1.Items.Add("実行ファイル名 >> " + execFullpath);
                     }
                 }
@@ -315,7 +315,7 @@ namespace Loader
             {
                 try
                 {
-                    if (infobkck.GetShoutcut() == 0)
+                    if (infoblock.GetShortcut() == 0)
                     {
                         proc = System.Diagnostics.Process.Start(execFullpath);
                     }
@@ -356,7 +356,7 @@ namespace Loader
         {
             try
             {
-                Directory.SetCurrentDirectory(currentDirectry);
+                Directory.SetCurrentDirectory(currentDirectory);
                 Directory.Delete(extractPath,true);
             }
             catch(Exception ee)
@@ -396,7 +396,7 @@ namespace Loader
                 int.TryParse(infoString[1], out int platformCode);
                 return platformCode;
             }
-            public int GetShoutcut()
+            public int GetShortcut()
             {
                 if (infoString[2] == "")
                 {

@@ -78,7 +78,7 @@ namespace 電磁的記録管理
 
         }
 
-       public List<string> load1(string name,string[] Defualt1)
+       public List<string> load1(string name,string[] Default1)
        {
             string FileName=System.IO.Path.Combine(App.sysFolder,name);
             if (System.IO.File.Exists(FileName))
@@ -113,7 +113,7 @@ namespace 電磁的記録管理
             {
                 dFlag = 1;
 
-                return Defualt1.ToList<string>();
+                return Default1.ToList<string>();
              }
 
         }

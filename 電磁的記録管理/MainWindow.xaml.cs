@@ -200,7 +200,7 @@ namespace 電磁的記録管理
 
             //ヘッダーサイズ
             string hs = SettingFile.ReadString("view", "ヘッダーサイズ", "");
-            userControlListView.SetHearerSize(hs);
+            userControlListView.SetHeaderSize(hs);
 
             //ウィンドウ位置
             string sd = SettingFile.ReadString("設定", "ウィンドウ位置", "");
@@ -262,7 +262,7 @@ namespace 電磁的記録管理
                 SettingFile.WriteInt("view", "idlength", App.id桁数);
                 flag = 1;
             }
-            String hd = userControlListView.GetHearerSize();
+            String hd = userControlListView.GetHeaderSize();
             string hd_old = SettingFile.ReadString("view", "ヘッダーサイズ", "");
             if (hd_old != hd)
             {
@@ -547,7 +547,7 @@ namespace 電磁的記録管理
                 button1.Visibility = Visibility.Visible;
                 button2.Visibility = Visibility.Visible;
                 button3.Visibility = Visibility.Visible;
-                userControlListView.contextMenuVisivle(1);
+                userControlListView.contextMenuVisible(1);
                 App.folder = folderBK;
                 App.sysFolder = sysFolderBK;
                 App.delFolder = delFolderBK;
@@ -573,7 +573,7 @@ namespace 電磁的記録管理
                     button1.Visibility = Visibility.Hidden;
                     button2.Visibility = Visibility.Hidden;
                     button3.Visibility = Visibility.Hidden;
-                    userControlListView.contextMenuVisivle(0);
+                    userControlListView.contextMenuVisible(0);
                     folderBK = App.folder;
                     sysFolderBK = App.sysFolder;
                     delFolderBK = App.delFolder;

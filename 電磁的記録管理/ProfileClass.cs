@@ -230,7 +230,7 @@ namespace 電磁的記録管理
 		}
 
 		// 読み込み
-		public string ReadString(string section, string key, string defualtData = "")
+		public string ReadString(string section, string key, string defaultData = "")
 		{
 			try
 			{
@@ -238,7 +238,7 @@ namespace 電磁的記録管理
 				if (sectionNode is null)
 				{
 					// キーが無い
-					return (defualtData);
+					return (defaultData);
 				}
 
 				// A missing section or key returns the default; a key that exists but is empty
@@ -247,7 +247,7 @@ namespace 電磁的記録管理
 				if (keyNode is null)
 				{
 					// データが空
-					return (defualtData);
+					return (defaultData);
 				}
 
 				return (keyNode.InnerText);
@@ -258,12 +258,12 @@ namespace 電磁的記録管理
 				if (message1.Length > 1024) { message1 = message1.Substring(0, 1024); }
 				System.Windows.MessageBox.Show(message1, "Profile4");
 			}
-			return (defualtData);
+			return (defaultData);
 		}
 
-		public string[] ReadStringArray(string section, string key, string defualtData = "")
+		public string[] ReadStringArray(string section, string key, string defaultData = "")
 		{
-			string data1 = ReadString(section, key, defualtData);
+			string data1 = ReadString(section, key, defaultData);
 			string[] stemp = data1.Split(',');
 			return (stemp);
 		}
@@ -271,10 +271,10 @@ namespace 電磁的記録管理
 		/// A missing key with the empty default, or non-numeric text, makes TryParse fail and gives
 		/// 0.
 		/// </summary>
-		public int ReadInt(string section, string key, string defualtData = "")
+		public int ReadInt(string section, string key, string defaultData = "")
 		{
 			int data;
-			int.TryParse(ReadString(section, key, defualtData), out data);
+			int.TryParse(ReadString(section, key, defaultData), out data);
 			return (data);
 		}
 
@@ -282,11 +282,11 @@ namespace 電磁的記録管理
 		/// Each piece parses separately and a bad one becomes 0, e.g. "10,,x" gives {10,0,0}; an
 		/// empty value gives {0} because Split returns one empty string.
 		/// </summary>
-		public int[] ReadIntArray(string section, string key, string defualtData = "")
+		public int[] ReadIntArray(string section, string key, string defaultData = "")
 		{
 			int[] data = null;
 			int ii;
-			string data1 = ReadString(section, key, defualtData);
+			string data1 = ReadString(section, key, defaultData);
 			string[] stemp = data1.Split(',');
 			data = new int[stemp.Length];
 			for (int i = 0; i < stemp.Length; i++)
@@ -298,20 +298,20 @@ namespace 電磁的記録管理
 		}
 
 
-		public double ReadDouble1(string section, string key, string defualtData = "0.0")
+		public double ReadDouble1(string section, string key, string defaultData = "0.0")
 		{
 			double data;
-			if (!double.TryParse(ReadString(section, key, defualtData), out data))
+			if (!double.TryParse(ReadString(section, key, defaultData), out data))
 			{
 				return (0);
 			}
 			return (data);
 		}
 
-		public DateTime ReadDate(string section, string key, string defualtData = "")
+		public DateTime ReadDate(string section, string key, string defaultData = "")
 		{
 			DateTime data;
-			string temp1 = ReadString(section, key, defualtData);
+			string temp1 = ReadString(section, key, defaultData);
 
 			try
 			{
@@ -332,10 +332,10 @@ namespace 電磁的記録管理
 		/// The default becomes "1" or "0" for ReadString, so a missing key returns it, while any
 		/// stored text other than "1" reads as false.
 		/// </summary>
-		public bool ReadBool(string section, string key, bool? defualtData = true)
+		public bool ReadBool(string section, string key, bool? defaultData = true)
 		{
 			string data1 = "0";
-			if (defualtData == true)
+			if (defaultData == true)
 			{
 				data1 = "1";
 			}

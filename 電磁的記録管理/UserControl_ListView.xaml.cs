@@ -4,7 +4,7 @@
  * filter in SelectCommand and selectArgs; both then call ListUpdate, which assembles the query and
  * replaces the list's items. Row buttons, double clicks, menu items and drops pass work to the
  * owning MainWindow or to AppOpen. Column widths round-trip as nine comma-separated values through
- * GetHearerSize and SetHearerSize.
+ * GetHeaderSize and SetHeaderSize.
  */
 using System;
 using System.IO;
@@ -134,7 +134,7 @@ namespace 電磁的記録管理
 		{
 			// Climbs from the clicked button to its row and selects it, so the row acted on is the
 			// one shown as selected.
-			ListViewItem? item = FindAnchestor<ListViewItem>((DependencyObject)e.OriginalSource);
+			ListViewItem? item = FindAncestor<ListViewItem>((DependencyObject)e.OriginalSource);
 			dataClass data = item.Content as dataClass;
 			listView.SelectedItem = data;
 
@@ -152,7 +152,7 @@ namespace 電磁的記録管理
 		/// <summary>
 		/// Tests the start element first, then each visual parent, and returns null at the root.
 		/// </summary>
-		private static T? FindAnchestor<T>(DependencyObject current) where T : DependencyObject
+		private static T? FindAncestor<T>(DependencyObject current) where T : DependencyObject
 		{
 			do
 			{
@@ -330,11 +330,11 @@ namespace 電磁的記録管理
 			this.Cursor = cKeep;
 		}
 
-		public void SetHearerSize(string hdr)
+		public void SetHeaderSize(string hdr)
 		{
 			GridView myGridView = this.listView.View as GridView;
 
-			// Applies only a list of exactly nine widths, as GetHearerSize writes; other counts
+			// Applies only a list of exactly nine widths, as GetHeaderSize writes; other counts
 			// are ignored, and an unparseable entry sets that column's width to 0.
 			if (hdr == "") { return; }
 
@@ -351,7 +351,7 @@ namespace 電磁的記録管理
 				}
 			}
 		}
-		public string GetHearerSize()
+		public string GetHeaderSize()
 		{
 			GridView myGridView = this.listView.View as GridView;
 			string temp = "";
@@ -390,7 +390,7 @@ namespace 電磁的記録管理
 			mainWindow.button4_Click(null, null);
 		}
 
-		public void contextMenuVisivle(int mode)
+		public void contextMenuVisible(int mode)
 		{
 			// Mode 0 disables the first two menu items; any other value enables them.
 			if (mode == 0)

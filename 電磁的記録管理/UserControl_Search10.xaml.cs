@@ -208,7 +208,7 @@ namespace 電磁的記録管理
                 return;
             }
             //--------------------------------
-            List<string> ennlist = new List<string>(); ;
+            List<string> dellist = new List<string>(); ;
             for (int i = 0; i < logclass1.Count; i++)
             {
                 string ss = logclass1[i].filename;
@@ -217,12 +217,12 @@ namespace 電磁的記録管理
                 ss = Path.Combine(App.delFolder, ss);
                 if (File.Exists(ss))
                 {
-                    ennlist.Add(ss);
+                    dellist.Add(ss);
                 }
             }
-            if (ennlist.Count > 0)
+            if (dellist.Count > 0)
             {
-                result = MyFileIO.Copy(ennlist, delfolder);
+                result = MyFileIO.Copy(dellist, delfolder);
                 if (result != 0)
                 {
                     System.Windows.MessageBox.Show(
@@ -230,7 +230,7 @@ namespace 電磁的記録管理
                                                     "アーカイブ", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
-                MyFileIO.ReadOnlySet(ennlist);
+                MyFileIO.ReadOnlySet(dellist);
             }
 
             //---------------------

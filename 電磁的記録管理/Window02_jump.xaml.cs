@@ -30,9 +30,9 @@ namespace 電磁的記録管理
                     if (db.Table<dataClass>().Count() != 0)
                     {
                         var list = db.Table<dataClass>();
-                        int maxno = list.Min(m => m.idno);
+                        int minno = list.Min(m => m.idno);
                         dataClass member = new dataClass();
-                        member.idno = maxno;
+                        member.idno = minno;
                         if (member.idno_s.Length > 3)
                         {
                             textBox1.Text = member.idno_s.Substring(0, 2);
@@ -53,20 +53,20 @@ namespace 電磁的記録管理
         {
             int noNo;
             noNo = 0;
-            int y扱;
-            int.TryParse(textBox1.Text, out y扱);
-            if (y扱 < 20 || y扱 >= 100)
+            int yy;
+            int.TryParse(textBox1.Text, out yy);
+            if (yy < 20 || yy >= 100)
             {
                 MessageBox.Show("指定された識別番号が正しくありません(YY)", "ジャンプ", MessageBoxButton.OK, MessageBoxImage.Error);
                 textBox1.Focus();
                 return;
             }
 
-            int noNoキー;
+            int no;
 
-            int.TryParse(textBox2.Text, out noNoキー);
+            int.TryParse(textBox2.Text, out no);
 
-            if (noNoキー < 1 || noNoキー >= 100000)
+            if (no < 1 || no >= 100000)
             {
                 MessageBox.Show("指定された識別番号が正しくありません(no)", "ジャンプ", MessageBoxButton.OK, MessageBoxImage.Error);
                 textBox2.Focus();
@@ -75,7 +75,7 @@ namespace 電磁的記録管理
 
 
 
-            noNo = y扱 * 100000 + noNoキー;
+            noNo = yy * 100000 + no;
             try
             {
                 using (var db = new SQLiteConnection(App.DatabaseFullName, true))

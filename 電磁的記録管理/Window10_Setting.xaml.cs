@@ -16,7 +16,7 @@ namespace 電磁的記録管理 {
         public int idLength;
         public int n分類1 = 4;
         public string s項目名 = "";
-        public int comboUpadte;
+        public int comboUpdate;
         private int init;
 
         public Window10_Setting() {
@@ -97,19 +97,19 @@ namespace 電磁的記録管理 {
                 int.TryParse(t, out check);
                 if (check > 0 && check <= App.n分類1_Max && check != load) {
                     mainWindow.comboBoxList.n分類1_要素数 = check;
-                    comboUpadte = 1;
+                    comboUpdate = 1;
                 }
             }
-            if (comboUpadte != 0) {
+            if (comboUpdate != 0) {
                 mainWindow.comboBoxList.Load();
                 mainWindow.comboBoxList.dFlag = 1;
             }
             // 項目名
-            var mary = textBox1.Text;
-            if (mary == "") {
-                mary = "項目";
+            var name = textBox1.Text;
+            if (name == "") {
+                name = "項目";
             }
-            s項目名 = mary;
+            s項目名 = name;
         }
         private void Button05_Click(object sender, RoutedEventArgs e) {
             OpenText("分類1.txt");
@@ -140,7 +140,7 @@ namespace 電磁的記録管理 {
             // ファイルを開く
             try {
                 Process.Start(new ProcessStartInfo { FileName = f, UseShellExecute = true });
-                comboUpadte = 1;
+                comboUpdate = 1;
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message, "開く", MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -159,9 +159,9 @@ namespace 電磁的記録管理 {
 
         private void button5_Click(object sender, RoutedEventArgs e) {
             if (App.f二重化 == 0) {
-                Window10_Setting10 Window10_Setting10 = new Window10_Setting10();
-                Window10_Setting10.Owner = this;
-                bool? result = Window10_Setting10.ShowDialog();
+                Window10_Setting10 win = new Window10_Setting10();
+                win.Owner = this;
+                bool? result = win.ShowDialog();
                 if (result == true) {
                     button5.Content = "解除";
                     textBlock2.Text = "二重化中";
@@ -213,7 +213,7 @@ namespace 電磁的記録管理 {
 
                     listBox.ItemsSource = buttonlist;
                     listBox.Items.Refresh();
-                    comboUpadte = 1;
+                    comboUpdate = 1;
                 }
             }
         }

@@ -61,9 +61,9 @@ namespace 電磁的記録管理
                         {
                             if (db.Table<dataClass>().Count() != 0)
                             {
-                                var iMax = db.Table<dataClass>().Select(m => m.idno).Min();
+                                var iMin = db.Table<dataClass>().Select(m => m.idno).Min();
                                 var dataRecord = new dataClass();
-                                dataRecord.idno = iMax;
+                                dataRecord.idno = iMin;
                                 if (dataRecord.idno_s.Length > 3)
                                 {
                                     textBox1.Text = dataRecord.idno_s.Substring(0, 2);

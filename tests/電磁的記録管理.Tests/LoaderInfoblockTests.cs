@@ -42,7 +42,7 @@ namespace 電磁的記録管理.Tests
             Assert.Equal(48, count);
             Assert.Equal(100, info.GetVersion());
             Assert.Equal(2, info.GetPlatform());
-            Assert.Equal(1, info.GetShoutcut());
+            Assert.Equal(1, info.GetShortcut());
             Assert.Equal("電磁的記録管理 セットアップ", info.GetProductName());
             Assert.Equal(2, info.GetFileCount());
             Assert.Equal(1, info.GetRunIndex());
@@ -65,7 +65,7 @@ namespace 電磁的記録管理.Tests
             Loader.MainWindow.Infoblock info = Parse(f, out count);
             Assert.Equal(0, info.GetVersion());
             Assert.Equal(0, info.GetPlatform());
-            Assert.Equal(0, info.GetShoutcut());
+            Assert.Equal(0, info.GetShortcut());
             Assert.Equal("", info.GetFileName(15));
             Assert.Equal(0, info.GetFileSize(-1));
             Assert.Equal("", info.GetFileName2(-1));
