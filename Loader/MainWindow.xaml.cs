@@ -73,11 +73,11 @@ namespace Loader
                 fi = new FileStream(appPath, FileMode.Open, FileAccess.Read);
                 fi.Seek(156, SeekOrigin.Begin);
                 byte[] b4 = new byte[4];
-                int ii = fi.Read(b4, 0, 4);
-                infoStart = Convert.ToInt32(b4[0]);
-                infoStart += Convert.ToInt32(b4[1]) * 256;
-                infoStart += Convert.ToInt32(b4[2]) * 65536;
-                infoStart += Convert.ToInt32(b4[3]) * 16777216;
+                fi.Read(b4, 0, 4);
+                infoStart = b4[0];
+                infoStart += b4[1] * 256;
+                infoStart += b4[2] * 65536;
+                infoStart += b4[3] * 16777216;
 
                 listBox1.Items.Add("アプリ自身のサイズ >> " + infoStart.ToString("X4"));
 
@@ -90,7 +90,7 @@ namespace Loader
                     MessageBox.Show("ファイル異常\n情報ファイルが見つかりません。", "情報ファイル", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
-                int infoBytes = Convert.ToInt32(b2[0]) * 256 + Convert.ToInt32(b2[1]);
+                int infoBytes = b2[0] * 256 + b2[1];
                 if ( (infoBytes <= 40) || ( infoBytes >= 2049 ) )
                 {
                     listBox1.Items.Add("情報ファイル処理エラー >> ファイルバイト数が異常 " + infoBytes.ToString("X4"));
@@ -172,7 +172,7 @@ namespace Loader
                             }
                             if (winRegKey != null)
                             {
-                                OSname = ((string)winRegKey.GetValue("ProductName"));
+                                OSname = (string)winRegKey.GetValue("ProductName");
 
                             }
                             listBox1.Items.Add("サポートエラー >> OSサポート外 " + OSname );
@@ -250,7 +250,7 @@ namespace Loader
                         fw.Close();
                         if (n1 != fsize)
                         {
-                            listBox1.Items.Add("分離2エラー >> (" + (n1).ToString() + ")  " + fName + "   <" + fsize.ToString() + ">");
+                            listBox1.Items.Add("分離2エラー >> (" + n1.ToString() + ")  " + fName + "   <" + fsize.ToString() + ">");
                         }
                     }
 
@@ -286,7 +286,7 @@ namespace Loader
                         fw.Close();
                         if (n1 != fsize)
                         {
-                            listBox1.Items.Add("分離エラー >> (" + (n1).ToString() + ")  " + fName + "   <" + fsize.ToString() + ">");
+                            listBox1.Items.Add("分離エラー >> (" + n1.ToString() + ")  " + fName + "   <" + fsize.ToString() + ">");
                         }
                     }
 
@@ -411,8 +411,7 @@ namespace Loader
 
             public string GetProductName()
             {
-                string s = infoString[4];
-                return s;
+                return infoString[4];
             }
 
             public int GetFileCount()

@@ -145,8 +145,7 @@ namespace 電磁的記録管理
             userControlSearch.item3.Content = App.s項目名;
 
             comboBoxList = new ComboBoxListClass();
-            int n分類1_要素数=SettingFile.ReadInt("分類1", "要素数", "4");
-            comboBoxList.n分類1_要素数= n分類1_要素数;
+            comboBoxList.n分類1_要素数= SettingFile.ReadInt("分類1", "要素数", "4");
             comboBoxList.Load();
 
             App.f二重化 = SettingFile.ReadInt("sys", "二重化", "0");
@@ -435,7 +434,7 @@ namespace 電磁的記録管理
                 win.Owner = this;
                 win.mode = 3;
                 win.idno = rec.idno;
-                bool? re = win.ShowDialog();
+                win.ShowDialog();
             }
         }
 
@@ -513,7 +512,7 @@ namespace 電磁的記録管理
             // データのバックアップ
             Window20_Backup win = new Window20_Backup();
             win.Owner = this;
-            bool? re = win.ShowDialog();
+            win.ShowDialog();
 
         }
 
@@ -530,7 +529,7 @@ namespace 電磁的記録管理
             win.Owner = this;
             win.rp = index;
             win.mainWindow = this;
-            bool? re = win.ShowDialog();
+            win.ShowDialog();
             userControlListView.ListUpdate();
         }
 
@@ -554,8 +553,7 @@ namespace 電磁的記録管理
                 App.DatabaseFullName = DatabaseFullNameBK;
                 App.n分類1_Max = SettingFile.ReadInt("view", "分類1_最大件数", "50");
                 comboBoxList = new ComboBoxListClass();
-                int n分類1_要素数 = SettingFile.ReadInt("分類1", "要素数", "4");
-                comboBoxList.n分類1_要素数 = n分類1_要素数;
+                comboBoxList.n分類1_要素数 = SettingFile.ReadInt("分類1", "要素数", "4");
                 comboBoxList.Load();
                 userControlListView.ListUpdate();
                 App.f閲覧中 = 0;
@@ -586,8 +584,7 @@ namespace 電磁的記録管理
                     p1.Load(App.sysFolder);
                     App.n分類1_Max = p1.ReadInt("view", "分類1_最大件数", "50");
                     comboBoxList = new ComboBoxListClass();
-                    int n分類1_要素数 = p1.ReadInt("分類1", "要素数", "4");
-                    comboBoxList.n分類1_要素数 = n分類1_要素数;
+                    comboBoxList.n分類1_要素数 = p1.ReadInt("分類1", "要素数", "4");
                     comboBoxList.Load();
                     userControlListView.ListUpdate();
                 }

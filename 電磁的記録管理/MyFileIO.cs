@@ -206,7 +206,7 @@ namespace 電磁的記録管理
             opts.wFunc = FOFunc.FO_COPY;  //コピー
             opts.pFrom = fns + "\0";
             opts.pTo = pTo + "\0";
-            opts.fFlags = 0; ;
+            opts.fFlags = 0;
             opts.fAnyOperationsAborted = false;
             opts.hNameMappings = IntPtr.Zero;
             opts.lpszProgressTitle = "複写";

@@ -322,7 +322,6 @@ namespace 電磁的記録管理
 			}
 			catch
 			{
-				data = new DateTime();
 				data = DateTime.Today;
 			}
 			return (data);

@@ -138,10 +138,9 @@ namespace 電磁的記録管理
 			dataClass data = item.Content as dataClass;
 			listView.SelectedItem = data;
 
-			string? temp = data.filename;
 			if (data.filename is null)
 			{
-				MessageBox.Show(temp + " \n　電磁的記録が見つかりませんでした。", "開く", MessageBoxButton.OK, MessageBoxImage.Hand);
+				MessageBox.Show(data.filename + " \n　電磁的記録が見つかりませんでした。", "開く", MessageBoxButton.OK, MessageBoxImage.Hand);
 				return;
 			}
 

@@ -208,7 +208,7 @@ namespace 電磁的記録管理
                 return;
             }
             //--------------------------------
-            List<string> dellist = new List<string>(); ;
+            List<string> dellist = new List<string>();
             for (int i = 0; i < logclass1.Count; i++)
             {
                 string ss = logclass1[i].filename;

@@ -52,7 +52,6 @@ namespace 電磁的記録管理
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             int noNo;
-            noNo = 0;
             int yy;
             int.TryParse(textBox1.Text, out yy);
             if (yy < 20 || yy >= 100)

@@ -168,7 +168,7 @@ namespace 電磁的記録管理 {
                     textBlock2.ToolTip = App.folder2;
                 }
             } else {
-                if (MessageBox.Show(string.Format("二重化を解除しますか"), "", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes) {
+                if (MessageBox.Show("二重化を解除しますか", "", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes) {
                     App.f二重化 = 0;
                     button5.Content = "設定";
                     textBlock2.Text = "";

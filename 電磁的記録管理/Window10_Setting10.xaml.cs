@@ -57,7 +57,7 @@ namespace 電磁的記録管理
                 MessageBox.Show("二重化先フォルダ エラー\n索引簿が見つかりません", "二重化", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
-            App.s二重化dir = this.comboBox.Text; ;
+            App.s二重化dir = this.comboBox.Text;
             App.folder2 = fo2;
             App.sysFolder2 = sysFolder2;
             App.delFolder2 = fo2 + "\\del";

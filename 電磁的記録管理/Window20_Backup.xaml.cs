@@ -61,21 +61,21 @@ namespace 電磁的記録管理
             string fname = System.IO.Path.Combine(App.sysFolder, App.TSVFileName);
             if (File.Exists(fname))
             {
-                try { File.Delete(fname); } catch { };
+                try { File.Delete(fname); } catch { }
             }
 
             // ポータブルのみ　ポータブルを削除する
             fname = System.IO.Path.Combine(App.sysFolder, "ポータブル.exe");
             if (File.Exists(fname))
             {
-                try { File.Delete(fname); } catch { };
+                try { File.Delete(fname); } catch { }
             }
 
             // セットアップ実行ファイルのみ　appフォルダ削除する
             fname = System.IO.Path.Combine(App.sysFolder, "app");
             if (System.IO.Directory.Exists(fname))
             {
-                try { MyFileIO.Delete(fname); } catch { };
+                try { MyFileIO.Delete(fname); } catch { }
             }
 
         }

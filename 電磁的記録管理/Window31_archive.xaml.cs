@@ -254,7 +254,7 @@ namespace 電磁的記録管理
                         "  " + DateTime.Now.ToString("yy/MM/dd HH:mm"), "", "");
                     db2.Insert(rec2); // <ログ>
 
-                    logClass rec3 = Window1_Add.MKLogClass(rec1.idno, String.Format(""), "", "");
+                    logClass rec3 = Window1_Add.MKLogClass(rec1.idno, "", "", "");
                     db2.Insert(rec3); // <ログ>
                 }
                 //-------------------------------------------------------------------------------
@@ -295,7 +295,7 @@ namespace 電磁的記録管理
                             "  " + DateTime.Now.ToString("yy/MM/dd HH:mm"), "", "");
                         db1.Insert(rec2); // <ログ>
 
-                        logClass rec3 = Window1_Add.MKLogClass(rec1.idno, String.Format(""), "", "");
+                        logClass rec3 = Window1_Add.MKLogClass(rec1.idno, "", "", "");
                         db1.Insert(rec3); // <ログ>
                     }
                 }
@@ -460,7 +460,7 @@ namespace 電磁的記録管理
                         "  " + DateTime.Now.ToString("yy/MM/dd HH:mm"), "", "");
                     db2.Insert(rec3); // <ログ>
 
-                    logClass rec4 = Window1_Add.MKLogClass(rec2.idno, String.Format(""), "", "");
+                    logClass rec4 = Window1_Add.MKLogClass(rec2.idno, "", "", "");
                     db2.Insert(rec4); // <ログ>
 
                     for (int i = 0; i < listLog.Count; ++i)
@@ -499,7 +499,7 @@ namespace 電磁的記録管理
                             "  " + DateTime.Now.ToString("yy/MM/dd HH:mm"), "", "");
                         db1.Insert(rec3); // <ログ>
 
-                        logClass rec4 = Window1_Add.MKLogClass(rec2.idno, String.Format(""), "", "");
+                        logClass rec4 = Window1_Add.MKLogClass(rec2.idno, "", "", "");
                         db1.Insert(rec4); // <ログ>
 
                         db1.CreateTable<logClass>();

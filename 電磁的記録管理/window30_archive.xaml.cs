@@ -432,13 +432,13 @@ namespace 電磁的記録管理
                     if (db.Table<dataClass>().Count() > 0)
                     {
                         string strSQL = "delete from dataClass where idno <= ?";
-                        var rst1 = db.Query<dataClass>(strSQL, i);
+                        db.Query<dataClass>(strSQL, i);
                     }
                     //del
                     if (db.Table<logClass>().Count() > 0)
                     {
                         string strSQL = "delete from logClass where id <= ?";
-                        var rst1 = db.Query<logClass>(strSQL, i);
+                        db.Query<logClass>(strSQL, i);
                     }
                     //log追加
                     logClass slg0 = Window1_Add.MKLogClass(
@@ -448,7 +448,7 @@ namespace 電磁的記録管理
                     db.Insert(slg0);
                     slg0 = Window1_Add.MKLogClass(
                         data1.idno,
-                        String.Format(""),
+                        "",
                         "", "");
                     db.Insert(slg0);
                 }
@@ -478,13 +478,13 @@ namespace 電磁的記録管理
                         if (db.Table<dataClass>().Count() > 0)
                         {
                             string strSQL = "delete from dataClass where idno <= ?";
-                            var rst1 = db.Query<dataClass>(strSQL, i);
+                            db.Query<dataClass>(strSQL, i);
                         }
                         //del
                         if (db.Table<logClass>().Count() > 0)
                         {
                             string strSQL = "delete from logClass where id <= ?";
-                            var rst1 = db.Query<logClass>(strSQL, i);
+                            db.Query<logClass>(strSQL, i);
                         }
                         //log追加
                         logClass slg0 = Window1_Add.MKLogClass(
@@ -494,7 +494,7 @@ namespace 電磁的記録管理
                         db.Insert(slg0);
                         slg0 = Window1_Add.MKLogClass(
                             data1.idno,
-                            String.Format(""),
+                            "",
                             "", "");
                         db.Insert(slg0);
                     }
